@@ -1,0 +1,24 @@
+using System;
+using UnityEngine;
+using Image = UnityEngine.UI.Image;
+
+namespace Assets.Assets.Scripts
+{
+    #region JSONNode
+
+    /// <summary>
+    /// Numbering starts at 1, so a zero tag matches no entry.
+    /// </summary>
+    public enum JSONBinaryTag
+    {
+        Array = 1,
+        Class = 2,
+        Value = 3,
+        IntValue = 4,
+        DoubleValue = 5,
+        BoolValue = 6,
+        FloatValue = 7,
+    }
+    #endregion
+
+}
