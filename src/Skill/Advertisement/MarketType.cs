@@ -1,5 +1,4 @@
 using UnityEngine;
-using Skill.System;
 
 namespace Skill.Advertisement
 {
