@@ -3,7 +3,10 @@ using System;
 
 namespace Skill.Android
 {
-    public class AndroidUtil
+    /// <summary>
+    /// Lives on a kept object made on first use, like the device plugin's, so a new engine run starts it afresh.
+    /// </summary>
+    public class AndroidUtil : UnityEngine.MonoBehaviour
     {
         public enum MarketType
         {
@@ -21,7 +24,9 @@ namespace Skill.Android
             {
                 if (_Instance == null)
                 {
-                    _Instance = new AndroidUtil();
+                    var go = new UnityEngine.GameObject("AndroidUtil");
+                    DontDestroyOnLoad(go);
+                    _Instance = go.AddComponent<AndroidUtil>();
                 }
                 return _Instance;
             }

@@ -5,7 +5,10 @@ using SimpleJSON;
 
 namespace Skill.Android
 {
-    public class IranAppsInAppBillingHelper
+    /// <summary>
+    /// Lives on a kept object made on first use, like the device plugin's, so a new engine run starts it afresh.
+    /// </summary>
+    public class IranAppsInAppBillingHelper : UnityEngine.MonoBehaviour
     {
         /// <summary>
         /// The market answers unpaid unless this is set (by a test).
@@ -21,7 +24,9 @@ namespace Skill.Android
             {
                 if (_Instance == null)
                 {
-                    _Instance = new IranAppsInAppBillingHelper();
+                    var go = new UnityEngine.GameObject("IranAppsInAppBillingHelper");
+                    DontDestroyOnLoad(go);
+                    _Instance = go.AddComponent<IranAppsInAppBillingHelper>();
                 }
                 return _Instance;
             }
