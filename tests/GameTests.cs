@@ -81,6 +81,22 @@ public class GameTests
     }
 
     [Fact]
+    public void AHintOnTenMarblesOrMoreIsSolvedOnAWorkerThread()
+    {
+        Session.StartLevel(418, 1000);
+        int marbles = Session.Board().Length;
+        Assert.True(marbles >= 10);
+        for (int i = 0; i < 100 && !Session.Show().Contains("hint: 1.00"); i++)
+        {
+            Session.Run("wait 0.1");
+            System.Threading.Thread.Sleep(20);
+        }
+        Session.Run("press HintButton Hint", "wait 2");
+        Assert.Equal(marbles - 1, Session.Board().Length);
+        Assert.Equal(1000 - 20 * marbles, (int)SaveGameManager.SaveData.Score);
+    }
+
+    [Fact]
     public void AHintWithNoSolutionOrTooLittleScoreIsRefused()
     {
         Session.StartLevel(5, 100, 3, 3, 3, 4);
