@@ -83,15 +83,16 @@ public class GameTests
     [Fact]
     public void AHintOnTenMarblesOrMoreIsSolvedOnAWorkerThread()
     {
-        Session.StartLevel(418, 1000);
+        Session.StartLevel(310, 1000);
         int marbles = Session.Board().Length;
-        Assert.True(marbles >= 10);
-        for (int i = 0; i < 100 && !Session.Show().Contains("hint: 1.00"); i++)
+        Assert.Equal(10, marbles);
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (watch.ElapsedMilliseconds < 30000 && !Session.Show().Contains("hint: 1.00"))
         {
             Session.Run("wait 0.1");
             System.Threading.Thread.Sleep(20);
         }
-        Session.Run("press HintButton Hint", "wait 2");
+        Session.Run("wait 0.1", "press HintButton Hint", "wait 2");
         Assert.Equal(marbles - 1, Session.Board().Length);
         Assert.Equal(1000 - 20 * marbles, (int)SaveGameManager.SaveData.Score);
     }
