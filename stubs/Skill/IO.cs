@@ -265,28 +265,20 @@ namespace Skill.Framework.IO
     /// </summary>
     public class BinarySaveStream
     {
-        private readonly Stream _Stream;
+        private readonly MemoryStream _Stream = new MemoryStream();
         private readonly BinaryWriter _Writer;
 
         /// <summary>Writes into memory; ToArray gives the bytes.</summary>
-        public BinarySaveStream() : this(new MemoryStream())
+        public BinarySaveStream()
         {
+            _Writer = new BinaryWriter(_Stream, Encoding.UTF8, true);
         }
 
-        public BinarySaveStream(Stream stream)
-        {
-            _Stream = stream;
-            _Writer = new BinaryWriter(stream, Encoding.UTF8, true);
-        }
-
-        /// <summary>The bytes written so far, when writing into memory.</summary>
+        /// <summary>The bytes written so far.</summary>
         public byte[] ToArray()
         {
             _Writer.Flush();
-            var memory = _Stream as MemoryStream;
-            if (memory == null)
-                throw new InvalidOperationException("This stream does not write into memory.");
-            return memory.ToArray();
+            return _Stream.ToArray();
         }
 
         public void Write(int value) { _Writer.Write(value); }
@@ -350,13 +342,9 @@ namespace Skill.Framework.IO
     {
         private readonly BinaryReader _Reader;
 
-        public BinaryLoadStream(byte[] data) : this(new MemoryStream(data))
+        public BinaryLoadStream(byte[] data)
         {
-        }
-
-        public BinaryLoadStream(Stream stream)
-        {
-            _Reader = new BinaryReader(stream, Encoding.UTF8, true);
+            _Reader = new BinaryReader(new MemoryStream(data), Encoding.UTF8);
         }
 
         public int ReadInt() { return _Reader.ReadInt32(); }

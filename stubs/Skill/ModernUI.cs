@@ -93,8 +93,6 @@ namespace Skill.Framework.ModernUI
         private float _To;
         private TimeWatch _TW;
 
-        public float Alpha { get { return _Alpha; } }
-
         /// <param name="reset">Start from a full cover; else from the current alpha.</param>
         public void FadeIn(bool reset)
         {

@@ -29,23 +29,9 @@ namespace Skill.Framework.UI
         private TimeWatch _TW;
 
         /// <summary>The image on screen, or null before the first and after the last.</summary>
-        public SplashImage Current
+        private SplashImage Current
         {
             get { return Images != null && _Index >= 0 && _Index < Images.Length ? Images[_Index] : null; }
-        }
-
-        /// <summary>The screen rectangle of the current image, centred.</summary>
-        public Rect CurrentRect
-        {
-            get
-            {
-                SplashImage image = Current;
-                if (image == null)
-                    return new Rect(0, 0, 0, 0);
-                float w = Screen.width * image.WidthPercent;
-                float h = Screen.height * image.HeightPercent;
-                return new Rect((Screen.width - w) * 0.5f, (Screen.height - h) * 0.5f, w, h);
-            }
         }
 
         protected override void Start()

@@ -34,11 +34,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { texture = texture, name = texture.name };
         }
     }
 
@@ -52,9 +51,6 @@ namespace UnityEngine
         /// <summary>Names of the clips played so far, in order.</summary>
         public static readonly List<string> Played = new List<string>();
 
-        public bool mute;
-        public float volume = 1f;
-
         public void PlayOneShot(AudioClip clip)
         {
             PlayOneShot(clip, 1f);
@@ -62,7 +58,7 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
-            if (clip != null && !mute)
+            if (clip != null)
             {
                 Played.Add(clip.name);
             }

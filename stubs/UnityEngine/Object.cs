@@ -19,11 +19,6 @@ namespace UnityEngine
             set { _Name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        }
-
         public static void Destroy(Object obj)
         {
             if (!ReferenceEquals(obj, null))
@@ -95,7 +90,7 @@ namespace UnityEngine
 
         public override int GetHashCode()
         {
-            return GetInstanceID();
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
 
         public override string ToString()
@@ -195,12 +190,6 @@ namespace UnityEngine
             return _Components.FindAll(c => c is T && !c._Destroyed).ConvertAll(c => (T)(object)c).ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            var all = GetComponentsInChildren<T>();
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -251,11 +240,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return _GameObject.GetComponent<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return _GameObject.GetComponentInChildren<T>();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -317,15 +301,5 @@ namespace UnityEngine
     {
         World,
         Self
-    }
-
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
     }
 }

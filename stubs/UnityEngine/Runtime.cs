@@ -16,22 +16,18 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
         public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static int frameCount { get; private set; }
         public static float timeScale = 1f;
 
         internal static void Advance(float dt)
         {
             time += dt * timeScale;
             unscaledTime += dt;
-            frameCount++;
         }
 
         internal static void Reset()
         {
             time = 0;
             unscaledTime = 0;
-            frameCount = 0;
             timeScale = 1f;
         }
     }
@@ -78,29 +74,14 @@ namespace UnityEngine
         private static Touch[] _Touches = new Touch[0];
         private static KeyCode[] _Keys = new KeyCode[0];
 
-        public static int touchCount
-        {
-            get { return _Touches.Length; }
-        }
-
         public static Touch[] touches
         {
             get { return (Touch[])_Touches.Clone(); }
         }
 
-        public static Touch GetTouch(int index)
-        {
-            return _Touches[index];
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return Array.IndexOf(_Keys, key) >= 0;
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return GetKeyDown(key);
         }
 
         internal static void BeginFrame()
@@ -121,11 +102,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         public static void Quit()
         {
             Engine.Quitting = true;
@@ -147,11 +123,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            Console.Error.WriteLine(message);
-        }
-
         public static void LogWarning(object message)
         {
             Console.Error.WriteLine("warning: " + message);
@@ -212,13 +183,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string v;
-            float f;
-            return Values.TryGetValue(key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             string v;
@@ -230,24 +194,9 @@ namespace UnityEngine
             Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
-        }
-
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
         }
 
         public static void Save()

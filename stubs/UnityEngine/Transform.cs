@@ -14,18 +14,6 @@ namespace UnityEngine
         {
         }
 
-        public Vector3 localPosition
-        {
-            get { return _LocalPosition; }
-            set { _LocalPosition = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return _LocalRotation; }
-            set { _LocalRotation = value; }
-        }
-
         public Vector3 position
         {
             get { return _Parent == null ? _LocalPosition : _Parent.rotation * _LocalPosition + _Parent.position; }
@@ -36,11 +24,6 @@ namespace UnityEngine
         {
             get { return _Parent == null ? _LocalRotation : _Parent.rotation * _LocalRotation; }
             set { _LocalRotation = _Parent == null ? value : Quaternion.Inverse(_Parent.rotation) * value; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
         }
 
         public Transform parent
