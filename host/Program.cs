@@ -108,7 +108,14 @@ public static class Program
                 .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
             if (m != null)
             {
-                m.Invoke(m.IsStatic ? null : c, arg == null ? null : new[] { Argument(arg, m.GetParameters()[0].ParameterType) });
+                try
+                {
+                    m.Invoke(m.IsStatic ? null : c, arg == null ? null : new[] { Argument(arg, m.GetParameters()[0].ParameterType) });
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogError(e.InnerException);
+                }
                 return;
             }
         }

@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 /// <summary>
@@ -21,7 +22,7 @@ public class LeaderboardTests
     }
 
     [Fact]
-    public void TwoPlayersPostAndTheListShowsBothInOrderWithThePostersRank()
+    public async Task TwoPlayersPostAndTheListShowsBothInOrderWithThePostersRank()
     {
         string url = FreeUrl();
         var server = new ScoreboardServer(url);
@@ -30,7 +31,7 @@ public class LeaderboardTests
             // Another device posts level 20, mixed with its key as the game does.
             string mixed = (20 ^ 77).ToString();
             string hash = Convert.ToHexStringLower(SHA256.HashData(Encoding.UTF8.GetBytes("other-device" + mixed + "77")));
-            new HttpClient().PostAsync(url, new StringContent("Id=other-device&Name=Sara&Level=" + mixed + "&Key=77&Hash=" + hash, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.EnsureSuccessStatusCode();
+            (await new HttpClient().PostAsync(url, new StringContent("Id=other-device&Name=Sara&Level=" + mixed + "&Key=77&Hash=" + hash, Encoding.UTF8, "application/x-www-form-urlencoded"))).EnsureSuccessStatusCode();
 
             Environment.SetEnvironmentVariable("SCOREBOARD_URL", url);
             Session.StartLevel(12, 0);
