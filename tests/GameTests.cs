@@ -112,9 +112,10 @@ public class GameTests
         Assert.Equal(30, (int)SaveGameManager.SaveData.Score);
     }
 
-    /// <summary>Plays six levels of five marbles without a hint: the challenge is offered.</summary>
+    /// <summary>From level 30, plays six levels of five marbles without a hint: the challenge is offered.</summary>
     static void ReachChallenge()
     {
+        Session.StartLevel(30, 1000);
         for (int i = 0; i < 6; i++)
         {
             Session.PlayLevel();
@@ -129,7 +130,6 @@ public class GameTests
     [Fact]
     public void AChallengeAcceptedAndWonPaysItsReward()
     {
-        Session.StartLevel(30, 1000);
         ReachChallenge();
         int score = SaveGameManager.SaveData.Score;
         Session.Run("press ChallengePage Accept", "wait 1.5");
@@ -146,7 +146,6 @@ public class GameTests
     [Fact]
     public void AChallengeRunOutCostsItsStake()
     {
-        Session.StartLevel(30, 1000);
         ReachChallenge();
         int score = SaveGameManager.SaveData.Score;
         Session.Run("press ChallengePage Accept", "wait 20.5");
@@ -157,7 +156,6 @@ public class GameTests
     [Fact]
     public void AChallengeRejectedGoesOnWithTheLevel()
     {
-        Session.StartLevel(30, 1000);
         ReachChallenge();
         Session.Run("press ChallengePage Reject", "wait 0.1");
         Assert.Contains("page: StartPage", Session.Show());
