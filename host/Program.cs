@@ -28,7 +28,7 @@ public static class Program
         Engine.LoadScene("Splash");
     }
 
-    /// <summary>Runs one command: swipe, press, key, wait or show.</summary>
+    /// <summary>Runs one command: swipe, press, key, wait or show; one that can't be carried out is reported.</summary>
     public static void Execute(string line)
     {
         var words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -36,6 +36,18 @@ public static class Program
         {
             return;
         }
+        try
+        {
+            Run(words);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("cannot " + string.Join(" ", words) + ": " + e.Message);
+        }
+    }
+
+    static void Run(string[] words)
+    {
         switch (words[0])
         {
             case "swipe":
@@ -132,7 +144,7 @@ public static class Program
         return Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The page on top, every visible text, the hint button's fill and the board.</summary>
+    /// <summary>The page on top, every visible text, the splash image, the sounds played since the last show, the hint button's fill and the board.</summary>
     public static string Show()
     {
         var sb = new StringBuilder();
@@ -148,6 +160,16 @@ public static class Program
             {
                 sb.AppendLine(go.name + ": " + text.text.Replace("\n", " | "));
             }
+        }
+        var splash = Find<Skill.Framework.UI.SplashScreen>();
+        if (splash != null && splash.gameObject.activeInHierarchy && splash.Current != null && splash.Current.Image != null)
+        {
+            sb.AppendLine(string.Format("splash: {0} {1}% x {2}%", splash.Current.Image.name, Mathf.RoundToInt(splash.Current.WidthPercent * 100), Mathf.RoundToInt(splash.Current.HeightPercent * 100)));
+        }
+        if (AudioSource.Played.Count > 0)
+        {
+            sb.AppendLine("sounds: " + string.Join(" ", AudioSource.Played));
+            AudioSource.Played.Clear();
         }
         var hint = Find<HintButton>();
         if (hint != null && hint.gameObject.activeInHierarchy)

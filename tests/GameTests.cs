@@ -1,6 +1,5 @@
 using System.Linq;
 using Skill.Android;
-using Skill.Framework.UI;
 using Soomla.Store;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,14 +11,13 @@ using Xunit;
 public class GameTests
 {
     [Theory]
-    [InlineData("fa_IR.UTF-8", "SplashPersian", "LevelText: مرحله | ۱")]
-    [InlineData("en_US.UTF-8", "SplashEnglish", "LevelText: Level | 1")]
-    public void SplashThenGameInTheSystemsLanguage(string lang, string image, string levelText)
+    [InlineData("fa_IR.UTF-8", "splash: SplashPersian 100% x 100%", "LevelText: مرحله | ۱")]
+    [InlineData("en_US.UTF-8", "splash: SplashEnglish 50% x 50%", "LevelText: Level | 1")]
+    public void SplashThenGameInTheSystemsLanguage(string lang, string splash, string levelText)
     {
         Session.Start(lang);
         Session.Run("wait 0.1");
-        var splash = Engine.Objects.Select(o => o.GetComponent<SplashScreen>()).First(s => s != null);
-        Assert.Equal(image, splash.Display.sprite.texture.name);
+        Assert.Contains(splash, Session.Show());
         Session.Run("wait 2.5", "key Escape", "wait 0.1");
         Assert.Contains(levelText, Session.Show());
     }
@@ -296,10 +294,10 @@ public class GameTests
     {
         Session.StartLevel(5, 100, 3, 2, 3, 6);
         Session.Run("swipe 3 2 left", "wait 1");
-        Assert.Contains("Foul", AudioSource.Played);
+        Assert.Contains("sounds: Foul", Session.Show());
         Session.Run("press Global set_Mute true");
         Session.Start("en_US.UTF-8", true);
         Session.Run("wait 2.5", "swipe 3 2 left", "wait 1");
-        Assert.Empty(AudioSource.Played);
+        Assert.DoesNotContain("sounds:", Session.Show());
     }
 }

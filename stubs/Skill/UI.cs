@@ -29,7 +29,7 @@ namespace Skill.Framework.UI
         private TimeWatch _TW;
 
         /// <summary>The image on screen, or null before the first and after the last.</summary>
-        private SplashImage Current
+        public SplashImage Current
         {
             get { return Images != null && _Index >= 0 && _Index < Images.Length ? Images[_Index] : null; }
         }
