@@ -6,10 +6,10 @@ using UnityEngine;
 public class CommentChecker : MonoBehaviour
 {
     /// <summary>
-    /// True when the device's market has a rate page to open.
+    /// True when the rate page can be opened: the market is not Bazaar, or the player is logged in there.
     /// </summary>
     public bool IsCommentAvailable
     {
-        get { return Skill.Android.AndroidUtil.Instance != null; }
+        get { return Skill.Android.AndroidUtil.Instance.Market != Skill.Android.AndroidUtil.MarketType.Bazzar || Skill.Android.AndroidUtil.Instance.IsBazzarLoggedIn(); }
     }
 }

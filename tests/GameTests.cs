@@ -276,14 +276,28 @@ public class GameTests
         Session.StartLevel(9, 0, 2, 1, 2, 5);
         Session.PlayLevel();
         Assert.Contains("page: CommentPage", Session.Show());
+
+        Session.StartLevel(9, 0, 2, 1, 2, 5);
+        AndroidUtil.Instance.Market = AndroidUtil.MarketType.Bazzar;
+        Session.PlayLevel();
+        Assert.DoesNotContain("page: CommentPage", Session.Show());
     }
 
     [Fact]
-    public void NoVideoAdOtherGamesPagesAndTheSignInLeaderboard()
+    public void VideoAdOtherGamesPagesAndTheSignInLeaderboard()
     {
         Session.StartLevel(5, 100);
-        Session.Run("press Menu ShowAd");
-        Assert.Contains("Info: Connect to the internet to watch an ad.", Session.Show());
+        Assert.Contains("ads: reward video shown", Session.Run("press Menu ShowAd"));
+        try
+        {
+            AdmobPlugin.NoVideo = true;
+            Assert.DoesNotContain("ads:", Session.Run("press Menu ShowAd"));
+            Assert.Contains("Info: Connect to the internet to watch an ad.", Session.Show());
+        }
+        finally
+        {
+            AdmobPlugin.NoVideo = false;
+        }
         Assert.Contains("device: open page com.Better.MyGrave", Session.Run("press Menu OpenMyGrave"));
         Assert.Contains("sign-in: signed in", Session.Run("press Menu ShowLeaderboardUI"));
         Assert.Contains("posted " + SaveGameManager.SaveData.Level.MixedValue, Session.Run("press Menu ShowLeaderboardUI"));

@@ -91,10 +91,15 @@ namespace Skill.Android
     }
 
     /// <summary>
-    /// Rewarded videos; no video is ever loaded here.
+    /// Rewarded videos: a video is loaded, unless a test has set NoVideo; showing it is a line on standard output.
     /// </summary>
     public class AdmobPlugin
     {
+        /// <summary>
+        /// No video is loaded when this is set (by a test).
+        /// </summary>
+        public static bool NoVideo = false;
+
         private static AdmobPlugin _Instance;
 
         public static AdmobPlugin Instance
@@ -113,13 +118,13 @@ namespace Skill.Android
         {
             get
             {
-                return false;
+                return !NoVideo;
             }
         }
 
         public void ShowRewardBasedVideo()
         {
-            Console.WriteLine("ads: no reward video to show");
+            Console.WriteLine("ads: reward video shown");
         }
     }
 }
