@@ -71,7 +71,7 @@ namespace Skill.Android
         {
             if (ConsumeStatus != null)
             {
-                ConsumeStatus(new ConsumeResult(true));
+                ConsumeStatus(new ConsumeResult());
             }
         }
     }
@@ -110,16 +110,9 @@ namespace SimpleJSON
 
     public class PurchaseData
     {
-        private PurchaseItem _Item;
-
-        public PurchaseData(PurchaseItem item)
-        {
-            _Item = item;
-        }
-
         public PurchaseItem GetPurchaseItem()
         {
-            return _Item;
+            return null;
         }
     }
 
@@ -169,16 +162,5 @@ namespace SimpleJSON
 
     public class ConsumeResult
     {
-        private bool _Success;
-
-        public ConsumeResult(bool success)
-        {
-            _Success = success;
-        }
-
-        public bool IsSuccess()
-        {
-            return _Success;
-        }
     }
 }

@@ -3,7 +3,7 @@ using System;
 
 public class GoogleCloudSaveManager
 {
-    public bool Authenticating { get; private set; }
+    public bool Authenticating { get; }
     public bool Authenticated { get; private set; }
 
     public void Authenticate()

@@ -14,9 +14,8 @@ namespace Skill.Framework
         private float _StartTime;
         private float _EndTime;
         private bool _IsEnabled;
-        private bool _RealTime;
 
-        private float Now { get { return _RealTime ? Time.unscaledTime : Time.time; } }
+        private float Now { get { return Time.time; } }
 
         public bool IsEnabled { get { return _IsEnabled; } }
 
@@ -43,10 +42,9 @@ namespace Skill.Framework
             Begin(seconds, false);
         }
 
-        /// <param name="realTime">Count unscaled time, unaffected by Time.timeScale.</param>
+        /// <param name="realTime">Not used: time is never scaled here, so game time is real time.</param>
         public void Begin(float seconds, bool realTime)
         {
-            _RealTime = realTime;
             _StartTime = Now;
             _EndTime = _StartTime + Mathf.Max(0, seconds);
             _IsEnabled = true;
@@ -99,7 +97,6 @@ namespace Skill.Framework
 
         public override bool Equals(object obj) { return obj is SafeInt && ((SafeInt)obj).Value == Value; }
         public override int GetHashCode() { return Value; }
-        public override string ToString() { return Value.ToString(); }
     }
 
     /// <summary>
@@ -126,7 +123,6 @@ namespace Skill.Framework
 
         public override bool Equals(object obj) { return obj is SafeBool && ((SafeBool)obj).Value == Value; }
         public override int GetHashCode() { return Value ? 1 : 0; }
-        public override string ToString() { return Value.ToString(); }
     }
 
     /// <summary>
@@ -134,8 +130,6 @@ namespace Skill.Framework
     /// </summary>
     public class DynamicBehaviour : MonoBehaviour
     {
-        public bool IsDestroyed { get; private set; }
-
         protected virtual void GetReferences()
         {
         }
@@ -155,7 +149,6 @@ namespace Skill.Framework
 
         protected virtual void OnDestroy()
         {
-            IsDestroyed = true;
         }
     }
 
@@ -166,7 +159,7 @@ namespace Skill.Framework
     {
         public static Global Instance { get; private set; }
 
-        public static bool IsGamePaused { get; set; }
+        public static bool IsGamePaused { get; }
 
         protected override void Awake()
         {
@@ -260,8 +253,6 @@ namespace Skill.Framework.Audio
 {
     public enum SoundCategory
     {
-        FX,
-        Music,
-        Voice
+        FX
     }
 }

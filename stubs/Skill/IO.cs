@@ -28,7 +28,6 @@ namespace Skill.Framework.IO
     public class XmlElement
     {
         private const string NullAttribute = "Null";
-        private const string LengthAttribute = "Length";
 
         private readonly XElement _Node;
 
@@ -112,11 +111,6 @@ namespace Skill.Framework.IO
             return new XmlElement(name) { Value = value.ToString(CultureInfo.InvariantCulture) };
         }
 
-        public XmlElement Create(string name, float value)
-        {
-            return new XmlElement(name) { Value = Format(value) };
-        }
-
         public XmlElement Create(string name, bool value)
         {
             return new XmlElement(name) { Value = value ? "true" : "false" };
@@ -195,11 +189,6 @@ namespace Skill.Framework.IO
         public int ReadInt(XmlElement e)
         {
             return int.Parse(e.Value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
-        }
-
-        public float ReadFloat(XmlElement e)
-        {
-            return ReadFloats(e, 1)[0];
         }
 
         public bool ReadBoolean(XmlElement e)
@@ -283,8 +272,6 @@ namespace Skill.Framework.IO
 
         public void Write(int value) { _Writer.Write(value); }
 
-        public void Write(float value) { _Writer.Write(value); }
-
         public void Write(bool value) { _Writer.Write(value); }
 
         public void Write(string value)
@@ -349,8 +336,6 @@ namespace Skill.Framework.IO
 
         public int ReadInt() { return _Reader.ReadInt32(); }
 
-        public float ReadFloat() { return _Reader.ReadSingle(); }
-
         public bool ReadBoolean() { return _Reader.ReadBoolean(); }
 
         public string ReadString()
@@ -401,8 +386,8 @@ namespace Skill.Framework.IO
     }
 
     /// <summary>
-    /// Keeps a savable as XML text in the player prefs. With a password the text is scrambled with
-    /// it (XOR, then Base64); with null it is stored plain. Saving the prefs is the caller's job.
+    /// Keeps a savable as XML text, stored plain, in the player prefs; the password is not used (the
+    /// callers pass null). Saving the prefs is the caller's job.
     /// </summary>
     public static class PCSaveGame
     {
@@ -411,7 +396,7 @@ namespace Skill.Framework.IO
         public static void SaveXmlToPlayerPrefs(ISavable savable, string key, string password)
         {
             string xml = new XmlSaveStream().Create<ISavable>(RootName, savable).OuterXml;
-            PlayerPrefs.SetString(key, password == null ? xml : Convert.ToBase64String(Scramble(Encoding.UTF8.GetBytes(xml), password)));
+            PlayerPrefs.SetString(key, xml);
         }
 
         /// <summary>
@@ -426,8 +411,6 @@ namespace Skill.Framework.IO
             XmlElement root;
             try
             {
-                if (password != null)
-                    text = Encoding.UTF8.GetString(Scramble(Convert.FromBase64String(text), password));
                 root = XmlElement.Parse(text);
             }
             catch (Exception e) when (e is FormatException || e is XmlException)
@@ -439,16 +422,6 @@ namespace Skill.Framework.IO
                 return false;
             savable.Load(root, new XmlLoadStream());
             return true;
-        }
-
-        private static byte[] Scramble(byte[] data, string password)
-        {
-            byte[] key = Encoding.UTF8.GetBytes(password);
-            if (key.Length == 0)
-                return data;
-            for (int i = 0; i < data.Length; i++)
-                data[i] ^= key[i % key.Length];
-            return data;
         }
     }
 }

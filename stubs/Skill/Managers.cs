@@ -18,9 +18,6 @@ namespace Skill.Framework.Managers
         /// <summary>Where the finger touched down.</summary>
         public Vector2 StartPosition { get; internal set; }
 
-        /// <summary>The detector that keeps this touch to itself, or null.</summary>
-        public GestureDetector LockedBy { get; internal set; }
-
         public bool IsOver { get { return Phase == TouchPhase.Ended || Phase == TouchPhase.Canceled; } }
     }
 
@@ -37,8 +34,8 @@ namespace Skill.Framework.Managers
     public delegate void GestureEventHandler(object sender, GestureEventArgs args);
 
     /// <summary>
-    /// Watches the touches each frame. Detectors of higher Priority see them first; with
-    /// LockTouches the touches they take are hidden from the others.
+    /// Watches the touches each frame. Detectors of higher Priority see them first. LockTouches is
+    /// kept but not acted on: no detector here keeps its touches to itself.
     /// </summary>
     public abstract class GestureDetector
     {
@@ -69,12 +66,8 @@ namespace Skill.Framework.Managers
             {
                 if (_Touches.Count >= FingerCount)
                     break;
-                if (t.Phase == TouchPhase.Began && !_Touches.Contains(t) && (t.LockedBy == null || t.LockedBy == this))
-                {
+                if (t.Phase == TouchPhase.Began && !_Touches.Contains(t))
                     _Touches.Add(t);
-                    if (LockTouches)
-                        t.LockedBy = this;
-                }
             }
             if (_Touches.Count < FingerCount)
             {
@@ -107,9 +100,6 @@ namespace Skill.Framework.Managers
 
         private void Release()
         {
-            foreach (TouchState t in _Touches)
-                if (t.LockedBy == this)
-                    t.LockedBy = null;
             _Touches.Clear();
             _Dragging = false;
         }
@@ -135,10 +125,10 @@ namespace Skill.Framework.Managers
             Instance._Detectors.Insert(index < 0 ? Instance._Detectors.Count : index, detector);
         }
 
-        /// <summary>The touches in that phase that no detector keeps to itself.</summary>
+        /// <summary>The touches in that phase (no detector keeps any to itself).</summary>
         public TouchState[] GetFreeTouches(TouchPhase phase)
         {
-            return _Touches.FindAll(t => t.Phase == phase && t.LockedBy == null).ToArray();
+            return _Touches.FindAll(t => t.Phase == phase).ToArray();
         }
 
         void Awake()

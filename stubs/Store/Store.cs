@@ -15,7 +15,6 @@ namespace Soomla.Store
     public static class SoomlaStore
     {
         public static IStoreAssets Assets { get; private set; }
-        public static bool IabServiceStarted { get; private set; }
 
         /// <summary>
         /// Keeps the catalogue and tells the listeners the store is ready.
@@ -28,12 +27,10 @@ namespace Soomla.Store
 
         public static void StartIabServiceInBg()
         {
-            IabServiceStarted = true;
         }
 
         public static void StopIabServiceInBg()
         {
-            IabServiceStarted = false;
         }
     }
 

@@ -78,11 +78,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !(o == null);
-        }
-
         public override bool Equals(object other)
         {
             return other is Object ? this == (Object)other : (other == null && _Destroyed);
@@ -105,10 +100,6 @@ namespace UnityEngine
         internal bool _ActiveSelf = true;
         internal bool _Keep;
         private readonly Transform _Transform;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {

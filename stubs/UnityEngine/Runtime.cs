@@ -13,22 +13,17 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
+        public static float deltaTime { get { return Engine.FrameTime; } }
         public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float timeScale = 1f;
 
         internal static void Advance(float dt)
         {
-            time += dt * timeScale;
-            unscaledTime += dt;
+            time += dt;
         }
 
         internal static void Reset()
         {
             time = 0;
-            unscaledTime = 0;
-            timeScale = 1f;
         }
     }
 
@@ -57,10 +52,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Return = 13,
         Escape = 27,
-        Space = 32,
         Menu = 319
     }
 

@@ -91,18 +91,5 @@ namespace UnityEngine
                 rotation = q * rotation;
             }
         }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self)
-            {
-                _LocalRotation = _LocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
     }
 }
