@@ -119,11 +119,11 @@ public class HintButton : MonoBehaviour
 
 
 	/// <summary>
-	/// Restarts only once the worker has cleared _Abort on exit, so two searches never share _Grid.
+	/// Restarts only once the worker has exited, so two searches never share _Grid.
 	/// </summary>
 	void LateUpdate()
 	{
-		if (_StartAfterAbort && ! _Abort)
+		if (_StartAfterAbort && ! _IsBusy)
 		{
 			StartSolve();
 		}
@@ -183,8 +183,8 @@ public class HintButton : MonoBehaviour
 		// Set whether the search found a solution, was aborted or ran out of moves, so the fill
 		// can complete and Hint is unlocked.
 		_SolvePercent = 1f;
-		_IsBusy = false;
 		_Abort = false;
+		_IsBusy = false;
 	}
 
 

@@ -124,6 +124,7 @@ public class TapsellPlusInterstitialService : InterstitialService
                         Debug.Log (error.message);
                         // Clearing the ad also stops its expiry timer.
                         _ActiveZone.LoadedAd = null;
+                        OnLoadFailed (InterstitialError.Unkown, error.message);
                     }
                     ;
 
