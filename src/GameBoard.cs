@@ -8,7 +8,7 @@ using Skill.Framework.Audio;
 
 
 /// <summary>
-/// Kanalýn fiziksel ve bilgisel kýsmýný yönetir. Mermerlerin hesaplarýný yapar.
+/// Kanalın fiziksel ve bilgisel kısmını yönetir. Mermerlerin hesaplarını yapar.
 /// </summary>
 public class GameBoard : Skill.Framework.DynamicBehaviour
 {
@@ -22,17 +22,17 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     public const int MarbleScore = 10;
 
     /// <summary>
-    /// Toplam kaç satýr kullanýlacaðýný belirtir.
+    /// Toplam kaç satır kullanılacağını belirtir.
     /// </summary>
     public int Dimension = 8;
 
     /// <summary>
-    /// Mermerlerin hareket hýzý
+    /// Mermerlerin hareket hızı
     /// </summary>
     public float Speed = 10f;
 
     /// <summary>
-    /// Oyun alanýnýn geometrik sýnýrlarý
+    /// Oyun alanının geometrik sınırları
     /// </summary>
     public Rect GroundArea = new Rect(-4, -4, 8, 8);
 
@@ -41,12 +41,12 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     public GameObject HitParticle;
 
     /// <summary>
-    /// Seviye tamamlama ekraný
+    /// Seviye tamamlama ekranı
     /// </summary>
     public LevelCompletePage LevelComplete;
 
     /// <summary>
-    /// Meydan okuma ekraný
+    /// Meydan okuma ekranı
     /// </summary>
     public ChallengePage Challenge;
 
@@ -54,7 +54,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     public CommentChecker CommentChecker;
 
     /// <summary>
-    /// Meydan okumada kullanýlan zaman
+    /// Meydan okumada kullanılan zaman
     /// </summary>
     public TimerHud Timer;
 
@@ -76,12 +76,12 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     public AudioClip WinSound;
 
     /// <summary>
-    /// Oyun Tahtasýnýn alt sýnýrý
+    /// Oyun Tahtasının alt sınırı
     /// </summary>
     Vector3 _Min;
 
     /// <summary>
-    /// Oyun Tahtasýnýn üst sýnýrý
+    /// Oyun Tahtasının üst sınırı
     /// </summary>
     Vector3 _Max;
 
@@ -101,23 +101,23 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     List<int> _HelperList;
 
     /// <summary>
-    /// Yapýlan Hamleleri geri almak için kullanýlan liste.
+    /// Yapılan Hamleleri geri almak için kullanılan liste.
     /// </summary>
     Stack<SaveGame.UndoState> _UndoStack;
 
     /// <summary>
-    /// Art arda yapýlan fauller
+    /// Art arda yapılan fauller
     /// </summary>
     int _FoulCount;
 
 
     /// <summary>
-    /// Fiziksel kuralara kimin uymadýðýný tesbit eder.
+    /// Fiziksel kuralara kimin uymadığını tesbit eder.
     /// </summary>
     public FoulType Foul { get; private set; }
 
     /// <summary>
-    /// Taþlarý seçip hareket ettirmeyi saðlar
+    /// Taşları seçip hareket ettirmeyi sağlar
     /// </summary>
     TouchState _Touch;
 
@@ -147,17 +147,17 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     Skill.Framework.TimeWatch _MoveTW;
 
     /// <summary>
-    /// Ekrandaki 3 boyutlu noktanýn hesaplanmasý için kullanýlýr.
+    /// Ekrandaki 3 boyutlu noktanın hesaplanması için kullanılır.
     /// </summary>
     Plane _GroundPlane;
 
     /// <summary>
-    /// Ses kaynaðý
+    /// Ses kaynağı
     /// </summary>
     AudioSource _Audio;
 
     /// <summary>
-    /// Sýradaki mermenin seçili olduðunu belirtir.
+    /// Sıradaki mermenin seçili olduğunu belirtir.
     /// </summary>
     bool _FirstBall;
 
@@ -167,37 +167,37 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     bool _Challenge;
 
     /// <summary>
-    /// Meydan okuma zamaný sayacý
+    /// Meydan okuma zamanı sayacı
     /// </summary>
     float _ChallengeTime;
 
     /// <summary>
-    /// Meydan okumanýn ödülü
+    /// Meydan okumanın ödülü
     /// </summary>
     Skill.Framework.SafeInt _ChallengeReward;
 
     /// <summary>
-    /// Meydan okumanýn bedeli
+    /// Meydan okumanın bedeli
     /// </summary>
     Skill.Framework.SafeInt _ChallengeCost;
 
     /// <summary>
-    /// Hatasýz çözülen bulmacalarý sayar.
+    /// Hatasız çözülen bulmacaları sayar.
     /// </summary>
     int _NoMistake;
 
     /// <summary>
-    /// Bulmacaya baþlarken tahtadaki mermi sayýsý
+    /// Bulmacaya başlarken tahtadaki mermi sayısı
     /// </summary>
     private int _PreBallCount;
 
     /// <summary>
-    /// Oyunun oynanýp oynanamayacaðýný belirtir.
+    /// Oyunun oynanıp oynanamayacağını belirtir.
     /// </summary>
     bool _PlayMode;
 
     /// <summary>
-    /// Kullanýlmayan assetleri temizleme sayýcýsý
+    /// Kullanılmayan assetleri temizleme sayıcısı
     /// </summary>
     int _UnloadAssets;
 
@@ -252,7 +252,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Mermilerin hareket halinde olup olmadýðýný belirtir.
+    /// Mermilerin hareket halinde olup olmadığını belirtir.
     /// </summary>
     public bool IsMoving
     {
@@ -271,7 +271,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Tahtada deðiþiklik olduðunda olayý tetikler.
+    /// Tahtada değişiklik olduğunda olayı tetikler.
     /// </summary>
     private void OnChanged()
     {
@@ -282,7 +282,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Tahtanýn içinde bulunan mermi sayýsý
+    /// Tahtanın içinde bulunan mermi sayısı
     /// </summary>
     /// <returns></returns>
     public int NumberOfMarblesInside()
@@ -297,9 +297,9 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Mermilerin konumunu taþý olarak döndürür.
+    /// Mermilerin konumunu taşı olarak döndürür.
     /// </summary>
-    /// <param name="insideGrid">Tahtanýn içinde olanlar mý?</param>
+    /// <param name="insideGrid">Tahtanın içinde olanlar mı?</param>
     /// <returns></returns>
     public SaveGame.Cell[] GetMarblesAsCell(bool insideGrid)
     {
@@ -396,7 +396,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Seviye baþýna mermi adedini hesaplar
+    /// Seviye başına mermi adedini hesaplar
     /// </summary>
     /// <param name="level"></param>
     /// <returns></returns>
@@ -441,7 +441,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Kullanýcý sürükleme iþlemini býraktýðýnda
+    /// Kullanıcı sürükleme işlemini bıraktığında
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="args"></param>
@@ -456,7 +456,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Sürükleme iþlemini baþlattýðýnda
+    /// Sürükleme işlemini başlattığında
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="args"></param>
@@ -467,7 +467,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
 
 
     /// <summary>
-    /// Verilen noktanýn tahta üzerinde olup olmadýðýný belirtir.
+    /// Verilen noktanın tahta üzerinde olup olmadığını belirtir.
     /// </summary>
     /// <param name="position"></param>
     /// <returns></returns>
@@ -477,7 +477,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Verilen noktanýn zemin üzerinde olup olmadýðýný belirtir
+    /// Verilen noktanın zemin üzerinde olup olmadığını belirtir
     /// </summary>
     /// <param name="position"></param>
     /// <returns></returns>
@@ -490,7 +490,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
 
 
     /// <summary>
-    /// Tahtada bulunan bütün mermileri silmek için kullanýlýr.
+    /// Tahtada bulunan bütün mermileri silmek için kullanılır.
     /// </summary>
     private void DestroyMarbles()
     {
@@ -553,7 +553,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Verilen mermi bilgisindeki mermi tahtanýn içinde mi?
+    /// Verilen mermi bilgisindeki mermi tahtanın içinde mi?
     /// </summary>
     /// <param name="marble"></param>
     /// <returns></returns>
@@ -563,7 +563,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Verilen hücre bilgisindeki oda tahtanýn içinde mi?
+    /// Verilen hücre bilgisindeki oda tahtanın içinde mi?
     /// </summary>
     /// <param name="i"></param>
     /// <param name="j"></param>
@@ -595,7 +595,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Kayýtlý oyunuyu tekrar yükler
+    /// Kayıtlı oyunuyu tekrar yükler
     /// </summary>
     public void ReloadGame()
     {
@@ -639,7 +639,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Yeni bir mermi oluþturur.
+    /// Yeni bir mermi oluşturur.
     /// </summary>
     /// <param name="i"></param>
     /// <param name="j"></param>
@@ -655,7 +655,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Sistem mevcut durumu kayýt eder.
+    /// Sistem mevcut durumu kayıt eder.
     /// </summary>
     public void SaveGame()
     {
@@ -681,7 +681,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Kazanýlmýþ mý?
+    /// Kazanılmış mı?
     /// </summary>
     /// <returns></returns>
     private bool IsWin()
@@ -697,7 +697,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Ýndise göre pozisyonu döndürür.
+    /// İndise göre pozisyonu döndürür.
     /// </summary>
     /// <param name="i"></param>
     /// <param name="j"></param>
@@ -866,7 +866,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Meydan okumada mý?
+    /// Meydan okumada mı?
     /// </summary>
     public bool IsInChallenge
     {
@@ -939,7 +939,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Hatasýz bulmaca çözüldüðünde meydan okuma ekranýný gösterir.
+    /// Hatasız bulmaca çözüldüğünde meydan okuma ekranını gösterir.
     /// </summary>
     private void CreateChallenge()
     {
@@ -954,7 +954,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Meydan okumayý kabul eder.
+    /// Meydan okumayı kabul eder.
     /// </summary>
     public void AcceptChallenge()
     {
@@ -967,7 +967,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Meydan okumayý reddeder
+    /// Meydan okumayı reddeder
     /// </summary>
     public void RejectChallenge()
     {
@@ -981,7 +981,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Meydan okuma zamaný bittiğinde
+    /// Meydan okuma zamanı bittiğinde
     /// </summary>
     public void ChallengeTimeEnded()
     {
@@ -1147,7 +1147,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Geri alýnabilir mi
+    /// Geri alınabilir mi
     /// </summary>
     public bool HasUndo
     {
@@ -1158,7 +1158,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Son hamleyi geri alýr
+    /// Son hamleyi geri alır
     /// </summary>
     public void Undo(bool save)
     {
@@ -1213,7 +1213,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     }
 
     /// <summary>
-    /// Hareket kaydý ve harekti
+    /// Hareket kaydı ve harekti
     /// </summary>
     private class MoveSchedule
     {

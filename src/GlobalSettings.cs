@@ -4,7 +4,7 @@ using Skill.Framework;
 using Skill.Framework.IO;
 
 /// <summary>
-/// Gloal oyun ayarlarýný yönetir.
+/// Global oyun ayarlarını yönetir.
 /// </summary>
 public class GlobalSettings : Skill.Framework.Global
 {
@@ -14,7 +14,7 @@ public class GlobalSettings : Skill.Framework.Global
     const string MUTEKEY = "MUTE";
 
     /// <summary>
-    /// Oyuncu adý
+    /// Oyuncu adı
     /// </summary>
     const string NameId = "SAVEDNAME";
 
@@ -36,7 +36,7 @@ public class GlobalSettings : Skill.Framework.Global
 
 
     /// <summary>
-    /// Mute Edilmiþse true. Ses kapatýlmýþsa true
+    /// Mute Edilmişse true. Ses kapatılmışsa true
     /// </summary>
     public bool Mute
     {
@@ -63,7 +63,7 @@ public class GlobalSettings : Skill.Framework.Global
 
 
     /// <summary>
-    /// Kullanýcý adý
+    /// Kullanıcı adı
     /// </summary>
     public string SavedName
     {
