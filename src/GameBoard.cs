@@ -13,7 +13,7 @@ using Skill.Framework.Audio;
 public class GameBoard : Skill.Framework.DynamicBehaviour
 {
 
-    #region Fileds
+    #region Fields
 
     public const int UndoCost = 10;
 
@@ -601,16 +601,16 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     {
         var save = SaveGameManager.SaveData;
         this.DestroyMarbles();
-        foreach (var markeline in save.Marbles)
+        foreach (var marbleState in save.Marbles)
         {
-            var marble = this.CreateMarble(markeline.I, markeline.J, markeline.Id);
+            var marble = this.CreateMarble(marbleState.I, marbleState.J, marbleState.Id);
             // Marbles that were knocked off are still created, so their undo history survives, but
             // they are hidden.
             if (!this.IsInGrid(marble))
             {
                 marble.Invisible();
             }
-            marble.LoadUndo(markeline.Undoes);
+            marble.LoadUndo(marbleState.Undoes);
         }
         this._UndoStack.Clear();
         if (save.Undoes != null)
@@ -872,8 +872,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
     {
         get
         {
-            bool b = true;
-            return this._Challenge == b;
+            return this._Challenge;
         }
     }
 
@@ -891,10 +890,10 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
         }
         save.Level++;
         // The base reward is 10 per marble beyond the last one. With 5 marbles, rew = 40.
-        int rew = 10 * (this._Marbles.Count - 1);
+        int rew = GameBoard.MarbleScore * (this._Marbles.Count - 1);
         // The bonus is the scaled reward plus the ground bonus plus any challenge reward, minus
         // rew. With ScoreFactor 1.5, ScoreAdd 0 and no challenge: 60 - 40 = 20.
-        int bonus = (int)((Skill.Framework.SafeInt)(Mathf.FloorToInt(rew * ItemDatabase.Instance.GetSelectedMarbleData().ScoreFactor) + ItemDatabase.Instance.GetSelectedGroundData().ScoreAdd) + this._ChallengeReward - (Skill.Framework.SafeInt)rew);
+        int bonus = Mathf.FloorToInt(rew * ItemDatabase.Instance.GetSelectedMarbleData().ScoreFactor) + ItemDatabase.Instance.GetSelectedGroundData().ScoreAdd + this._ChallengeReward - rew;
         save.Cost = 0;
         this._ChallengeReward = 0;
         save.Score += rew + bonus;
@@ -1137,7 +1136,7 @@ public class GameBoard : Skill.Framework.DynamicBehaviour
         m.Destination = this.GetPosition(i, j);
         // The duration is the cell distance divided by speed. At speed 10, moving 3 cells takes
         // 0.3 seconds.
-        m.DeltaTime = (float)Mathf.Max(Mathf.Abs(i - marble.I), Mathf.Abs(j - marble.J)) / this.Speed;
+        m.DeltaTime = Mathf.Max(Mathf.Abs(i - marble.I), Mathf.Abs(j - marble.J)) / this.Speed;
         m.I = i;
         m.J = j;
 
