@@ -94,7 +94,7 @@ public class LeaderboardsPage : ScoreboardPage
         Int32 degree = 1;
         if (Int32.TryParse(line, out listSize) && listSize > 0)
         {
-            List<ScoreData> scoreses = new List<ScoreData>();
+            List<ScoreData> scores = new List<ScoreData>();
             for (int i = 0; i < listSize; i++)
             {
                 line = reader.ReadLine();
@@ -104,10 +104,10 @@ public class LeaderboardsPage : ScoreboardPage
                 }
                 ScoreData score = ExtractScoreData(line);
                 score.Degree = degree++;
-                scoreses.Add(score);
+                scores.Add(score);
             }
 
-            for (int i = 0; i < scoreses.Count; i++)
+            for (int i = 0; i < scores.Count; i++)
             {
                 var g = GameObject.Instantiate(ItemPrefab);
                 var item = g.GetComponent<LeadItem>();
@@ -115,9 +115,9 @@ public class LeaderboardsPage : ScoreboardPage
                 {
                     item.Background.color = i % 2 == 0 ? EvenColor : OddColor;
 
-                    item.Degree.text = scoreses[i].Degree.ToString();
-                    item.Name.text = scoreses[i].Name;
-                    item.Score.text = scoreses[i].Level.ToString();
+                    item.Degree.text = scores[i].Degree.ToString();
+                    item.Name.text = scores[i].Name;
+                    item.Score.text = scores[i].Level.ToString();
                     g.transform.SetParent(ItemList);
                 }
             }
@@ -126,15 +126,15 @@ public class LeaderboardsPage : ScoreboardPage
         try
         {
             line = reader.ReadLine();
-            var data1 = ExtractMyScoreData(line);
+            var myData = ExtractMyScoreData(line);
 
-            if (data1.Degree > 0)
+            if (myData.Degree > 0)
             {
-                MyScore.Degree.text = data1.Degree.ToString();
-                MyScore.Name.text = data1.Name;
-                MyScore.Score.text = data1.Level.ToString();
+                MyScore.Degree.text = myData.Degree.ToString();
+                MyScore.Name.text = myData.Name;
+                MyScore.Score.text = myData.Level.ToString();
 
-                GlobalSettings.MyInstance.SavedName = data1.Name;
+                GlobalSettings.MyInstance.SavedName = myData.Name;
             }
             else
             {
@@ -153,7 +153,7 @@ public class LeaderboardsPage : ScoreboardPage
 
     ScoreData ExtractScoreData(String text)
     {
-        ScoreData data; data = new ScoreData();
+        ScoreData data = new ScoreData();
         data.Name = String.Empty;
         data.Degree = -1;
         data.Level = -1;
@@ -179,7 +179,7 @@ public class LeaderboardsPage : ScoreboardPage
 
     ScoreData ExtractMyScoreData(String text)
     {
-        ScoreData data; data = new ScoreData();
+        ScoreData data = new ScoreData();
         data.Name = String.Empty;
         data.Degree = -1;
         data.Level = -1;

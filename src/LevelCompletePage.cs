@@ -10,15 +10,15 @@ public class LevelCompletePage : MenuPage
     public UnityEngine.UI.Text RewardScore;
 
 
-    public void Show(int levelnumber, int levelScore, int rewardScore)
+    public void Show(int levelNumber, int levelScore, int rewardScore)
     {
         if (Localization.Instance.DefaultLanguage == 0)
         {
-            LevelName.text = string.Format("{1} {0}", Localization.Instance.GetText("Level"), Skill.Framework.Text.Persian.Convert(levelnumber));
+            LevelName.text = string.Format("{1} {0}", Localization.Instance.GetText("Level"), Skill.Framework.Text.Persian.Convert(levelNumber));
         }
         else
         {
-            LevelName.text = string.Format("{0} {1}", Localization.Instance.GetText("Level"), levelnumber);
+            LevelName.text = string.Format("{0} {1}", Localization.Instance.GetText("Level"), levelNumber);
         }
         LevelScore.text = levelScore.ToString();
         RewardScore.text = rewardScore.ToString();

@@ -114,7 +114,7 @@ public class Menu : MenuManager
         _Instance.Info.Duration = old;
     }
 
-    internal static void ShowNoAddAvailable()
+    internal static void ShowNoAdAvailable()
     {
         float old = _Instance.Info.Duration;
         _Instance.Info.Duration = 4;
@@ -181,7 +181,7 @@ public class Menu : MenuManager
         }
         else
         {
-            ShowNoAddAvailable();
+            ShowNoAdAvailable();
         }
     }
 
