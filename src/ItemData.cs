@@ -26,7 +26,7 @@ public class ItemData : MonoBehaviour, IComparer<ItemData>
     void Awake()
     {
         // SafePrice is set once here, so later edits to Price are not reflected in it.
-        SafePrice = (SafeInt)Price;
+        SafePrice = Price;
     }
 
 

@@ -203,8 +203,8 @@ public class SaveGame : ISavable
     /// </summary>
     public void Save(Skill.Framework.IO.XmlElement e, Skill.Framework.IO.XmlSaveStream stream)
     {
-        // SafeInt and SafeBool are cast to plain values before writing, and the loaders cast back,
-        // so the file holds plain numbers and booleans.
+        // SafeInt and SafeBool are written and read as plain values, so the file holds plain numbers
+        // and booleans.
         Skill.Framework.IO.XmlElement x_Score = stream.Create("Score", (int)_Score);
         e.AppendChild(x_Score);
 
@@ -265,16 +265,16 @@ public class SaveGame : ISavable
         {
             switch (x.Name)
             {
-                case "Score": _Score = (Skill.Framework.SafeInt)stream.ReadInt(x); break;
-                case "Level": _Level = (Skill.Framework.SafeInt)stream.ReadInt(x); break;
+                case "Score": _Score = stream.ReadInt(x); break;
+                case "Level": _Level = stream.ReadInt(x); break;
                 case "Marbles": _Marbles = stream.ReadSavableArray<MarbleState>(x, MarbleState.CreateMarbleState); break;
                 case "Undoes": _Undoes = stream.ReadSavableArray<UndoState>(x, UndoState.CreateUndoState); break;
                 case "Bought": _Bought = stream.ReadIntArray(x); break;
                 case "SelectedGround": _SelectedGround = stream.ReadInt(x); break;
                 case "SelectedMarble": _SelectedMarble = stream.ReadInt(x); break;
-                case "Adv": _Adv = (Skill.Framework.SafeBool)stream.ReadBoolean(x); break;
+                case "Adv": _Adv = stream.ReadBoolean(x); break;
                 case "Comment": _Comment = stream.ReadBoolean(x); break;
-                case "Cost": _Cost = (Skill.Framework.SafeInt)stream.ReadInt(x); break;
+                case "Cost": _Cost = stream.ReadInt(x); break;
             }
         }
         // A freshly loaded state counts as saved; without this the field assignments would not
@@ -287,16 +287,16 @@ public class SaveGame : ISavable
     /// </summary>
     public void Load(Skill.Framework.IO.BinaryLoadStream stream)
     {
-        _Score = (Skill.Framework.SafeInt)stream.ReadInt();
-        _Level = (Skill.Framework.SafeInt)stream.ReadInt();
+        _Score = stream.ReadInt();
+        _Level = stream.ReadInt();
         _Marbles = stream.ReadSavableArray<MarbleState>(MarbleState.CreateMarbleState);
         _Undoes = stream.ReadSavableArray<UndoState>(UndoState.CreateUndoState);
         _Bought = stream.ReadIntArray();
         _SelectedGround = stream.ReadInt();
         _SelectedMarble = stream.ReadInt();
-        _Adv = (Skill.Framework.SafeBool)stream.ReadBoolean();
+        _Adv = stream.ReadBoolean();
         _Comment = stream.ReadBoolean();
-        _Cost = (Skill.Framework.SafeInt)stream.ReadInt();
+        _Cost = stream.ReadInt();
         SetAsClean();
     }
     #endregion
