@@ -360,8 +360,8 @@ namespace Skill.Advertisement
             #region save
             public void Save(XmlElement e, XmlSaveStream stream)
             {
-                XmlElement eServies = stream.Create<ServiceInfo>("Services", _Services);
-                e.AppendChild(eServies);
+                XmlElement eServices = stream.Create<ServiceInfo>("Services", _Services);
+                e.AppendChild(eServices);
 
                 XmlElement eUsePriorityAsChance = stream.Create<bool>("UsePriorityAsChance", _UsePriorityAsChance);
                 e.AppendChild(eUsePriorityAsChance);
@@ -688,7 +688,7 @@ namespace Skill.Advertisement
             }
         }
 
-        #region priority and faild tracking
+        #region priority and failed tracking
         private bool IsHighestPriority(InterstitialService service)
         {
             foreach (var item in _Services)
@@ -725,7 +725,7 @@ namespace Skill.Advertisement
                     return false;
             return true;
         }
-        #endregion priority and faild tracking
+        #endregion priority and failed tracking
 
         #region events from service
         /// <summary>
@@ -916,12 +916,12 @@ namespace Skill.Advertisement
                 // second a 1 in 4 chance.
                 if (_UsePriorityAsChance)
                 {
-                    var sorted = new List<ServiceData>();
+                    var candidates = new List<ServiceData>();
                     for (int i = 0; i < _Services.Length; i++)
                     {
                         if (!_Services[i].Failed && _Services[i].Priority > 0.01f)
                         {
-                            sorted.Add(new ServiceData()
+                            candidates.Add(new ServiceData()
                             {
                                 Index = i,
                                 Priority = _Services[i].Priority
@@ -929,16 +929,16 @@ namespace Skill.Advertisement
                         }
                     }
 
-                    if (sorted.Count > 0)
+                    if (candidates.Count > 0)
                     {
                         float total = 0;
-                        var chaneces = new float[sorted.Count];
-                        for (int i = 0; i < chaneces.Length; i++)
+                        var chances = new float[candidates.Count];
+                        for (int i = 0; i < chances.Length; i++)
                         {
-                            chaneces[i] = sorted[i].Priority;
-                            total += chaneces[i];
+                            chances[i] = candidates[i].Priority;
+                            total += chances[i];
                         }
-                        index = sorted[Utility.RandomByChance(chaneces, total)].Index;
+                        index = candidates[Utility.RandomByChance(chances, total)].Index;
                     }
                 }
                 else

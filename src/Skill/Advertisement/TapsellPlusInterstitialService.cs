@@ -54,7 +54,7 @@ public class TapsellPlusInterstitialService : InterstitialService
         // network call.
         if (!_IsInitialized) {
 
-            void Intialize(string adNetworkName) {
+            void Initialized(string adNetworkName) {
                 Debug.Log (adNetworkName + " Initialized Successfully.");
             };
 
@@ -63,7 +63,7 @@ public class TapsellPlusInterstitialService : InterstitialService
             };
 
 
-            TapsellPlus.Initialize ("YOUR_TAPSELL_APP_KEY", Intialize, Fail);
+            TapsellPlus.Initialize ("YOUR_TAPSELL_APP_KEY", Initialized, Fail);
             TapsellPlus.SetGdprConsent (true);
 
         }
@@ -91,7 +91,7 @@ public class TapsellPlusInterstitialService : InterstitialService
 
     #endregion
 
-	#region Overriden Members
+	#region Overridden Members
 
 	public override bool IsVideoAvailable {
 		get {
@@ -189,11 +189,11 @@ public class TapsellPlusInterstitialService : InterstitialService
 
 	public override void SetZone (string zoneName)
 	{
-		int ActiveIndex = IndexOfZone (zoneName);
+		int activeIndex = IndexOfZone (zoneName);
 
-		if (ActiveIndex >= 0 && ActiveIndex < _Zones.Length) {
+		if (activeIndex >= 0 && activeIndex < _Zones.Length) {
 
-			_ActiveZone = _Zones [ActiveIndex];
+			_ActiveZone = _Zones [activeIndex];
 		}
 		else {
 			
